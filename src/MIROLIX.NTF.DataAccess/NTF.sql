@@ -1,0 +1,141 @@
+-- NTF schema: tables and the spntf_* procedures that MIROLIX.NTF.DataAccess calls (MariaDB, standing in for SQL Server).
+-- Loaded by db/start.sh. Inside a procedure a bare name is its parameter, so columns are always named through their table's alias.
+
+CREATE TABLE NTF_AlertDefinition (
+    IdAlertDefinition INT AUTO_INCREMENT PRIMARY KEY,
+    Name VARCHAR(200) NOT NULL,
+    Description VARCHAR(1000),
+    SubjectTemplate VARCHAR(1000),
+    BodyTemplate LONGBLOB,
+    SourceXML LONGTEXT,
+    DataType VARCHAR(50),
+    ShowAlertOn VARCHAR(50),
+    IdUserCreator VARCHAR(50),
+    IdUserUpdate VARCHAR(50),
+    IsDisabled BOOLEAN NOT NULL DEFAULT 0,
+    IdCompany VARCHAR(50)
+);
+
+CREATE TABLE NTF_Schedule (
+    IdSchedule INT AUTO_INCREMENT PRIMARY KEY,
+    IdAlertDefinition INT NOT NULL,
+    ToMailListXML LONGTEXT,
+    DataType VARCHAR(50),
+    ScheduleFrequencyType VARCHAR(50),
+    ScheduleEvery INT,
+    ScheduleSpecificDay INT,
+    ScheduleFrequencyOnceAt VARCHAR(50),
+    ScheduleFrequencyEvery INT,
+    ScheduleFrequencyDailyType VARCHAR(50),
+    ScheduleFrequencyStartingAt VARCHAR(50),
+    ScheduleFrequencyEndingAt VARCHAR(50),
+    ScheduleStartDate DATETIME,
+    ScheduleEndDate DATETIME,
+    LastExecute DATETIME,
+    IdUserInsert VARCHAR(50),
+    IdUserUpdate VARCHAR(50),
+    IsDisabled BOOLEAN NOT NULL DEFAULT 0,
+    FOREIGN KEY (IdAlertDefinition) REFERENCES NTF_AlertDefinition (IdAlertDefinition)
+);
+
+DELIMITER //
+
+-- Alerts
+
+CREATE PROCEDURE spntf_Alert_InsertOne(OUT IdAlertDefinition INT, Name VARCHAR(200), Description VARCHAR(1000),
+    SubjectTemplate VARCHAR(1000), BodyTemplate LONGBLOB, SourceXML LONGTEXT, DataType VARCHAR(50), ShowAlertOn VARCHAR(50),
+    IdUserCreator VARCHAR(50), IsDisabled BOOLEAN, IdCompany VARCHAR(50))
+BEGIN
+    INSERT INTO NTF_AlertDefinition (Name, Description, SubjectTemplate, BodyTemplate, SourceXML, DataType, ShowAlertOn, IdUserCreator, IsDisabled, IdCompany)
+    VALUES (Name, Description, SubjectTemplate, BodyTemplate, SourceXML, DataType, ShowAlertOn, IdUserCreator, IsDisabled, IdCompany);
+    SET IdAlertDefinition = LAST_INSERT_ID();
+END //
+
+CREATE PROCEDURE spntf_Alert_UpdateOne(IdAlertDefinition INT, Name VARCHAR(200), Description VARCHAR(1000),
+    SubjectTemplate VARCHAR(1000), BodyTemplate LONGBLOB, SourceXML LONGTEXT, DataType VARCHAR(50), ShowAlertOn VARCHAR(50),
+    IdUserUpdate VARCHAR(50), IsDisabled BOOLEAN, IdCompany VARCHAR(50))
+BEGIN
+    UPDATE NTF_AlertDefinition a
+    SET a.Name = Name, a.Description = Description, a.SubjectTemplate = SubjectTemplate, a.BodyTemplate = BodyTemplate,
+        a.SourceXML = SourceXML, a.DataType = DataType, a.ShowAlertOn = ShowAlertOn, a.IdUserUpdate = IdUserUpdate,
+        a.IsDisabled = IsDisabled, a.IdCompany = IdCompany
+    WHERE a.IdAlertDefinition = IdAlertDefinition;
+END //
+
+CREATE PROCEDURE spntf_Alert_SelectOne(IdAlertDefinition INT)
+BEGIN
+    SELECT a.* FROM NTF_AlertDefinition a WHERE a.IdAlertDefinition = IdAlertDefinition;
+END //
+
+CREATE PROCEDURE spntf_Alert_SelectAll()
+BEGIN
+    SELECT a.* FROM NTF_AlertDefinition a ORDER BY a.IdAlertDefinition;
+END //
+
+CREATE PROCEDURE spntf_Alert_SelectParametersByAlertDefinition(IdAlertDefinition INT)
+BEGIN
+    SELECT a.SourceXML, a.DataType, a.ShowAlertOn FROM NTF_AlertDefinition a WHERE a.IdAlertDefinition = IdAlertDefinition;
+END //
+
+CREATE PROCEDURE spntf_Alert_DeleteOne(IdAlertDefinition INT)
+BEGIN
+    DELETE a FROM NTF_AlertDefinition a WHERE a.IdAlertDefinition = IdAlertDefinition;
+END //
+
+CREATE PROCEDURE spntf_Alert_DeleteAlertAndSchedule(IdAlertDefinition INT)
+BEGIN
+    DELETE s FROM NTF_Schedule s WHERE s.IdAlertDefinition = IdAlertDefinition;
+    DELETE a FROM NTF_AlertDefinition a WHERE a.IdAlertDefinition = IdAlertDefinition;
+END //
+
+-- Schedules
+
+CREATE PROCEDURE spntf_Schedule_InsertOne(OUT IdSchedule INT, IdAlertDefinition INT, ToMailListXML LONGTEXT, DataType VARCHAR(50),
+    ScheduleFrequencyType VARCHAR(50), ScheduleEvery INT, ScheduleSpecificDay INT, ScheduleFrequencyOnceAt VARCHAR(50),
+    ScheduleFrequencyEvery INT, ScheduleFrequencyDailyType VARCHAR(50), ScheduleFrequencyStartingAt VARCHAR(50),
+    ScheduleFrequencyEndingAt VARCHAR(50), ScheduleStartDate DATETIME, ScheduleEndDate DATETIME, IdUserInsert VARCHAR(50), IsDisabled BOOLEAN)
+BEGIN
+    INSERT INTO NTF_Schedule (IdAlertDefinition, ToMailListXML, DataType, ScheduleFrequencyType, ScheduleEvery, ScheduleSpecificDay,
+        ScheduleFrequencyOnceAt, ScheduleFrequencyEvery, ScheduleFrequencyDailyType, ScheduleFrequencyStartingAt, ScheduleFrequencyEndingAt,
+        ScheduleStartDate, ScheduleEndDate, IdUserInsert, IsDisabled)
+    VALUES (IdAlertDefinition, ToMailListXML, DataType, ScheduleFrequencyType, ScheduleEvery, ScheduleSpecificDay,
+        ScheduleFrequencyOnceAt, ScheduleFrequencyEvery, ScheduleFrequencyDailyType, ScheduleFrequencyStartingAt, ScheduleFrequencyEndingAt,
+        ScheduleStartDate, ScheduleEndDate, IdUserInsert, IsDisabled);
+    SET IdSchedule = LAST_INSERT_ID();
+END //
+
+CREATE PROCEDURE spntf_Schedule_UpdateOne(IdSchedule INT, ToMailListXML LONGTEXT, DataType VARCHAR(50),
+    ScheduleFrequencyType VARCHAR(50), ScheduleEvery INT, ScheduleSpecificDay INT, ScheduleFrequencyOnceAt VARCHAR(50),
+    ScheduleFrequencyEvery INT, ScheduleFrequencyDailyType VARCHAR(50), ScheduleFrequencyStartingAt VARCHAR(50),
+    ScheduleFrequencyEndingAt VARCHAR(50), ScheduleStartDate DATETIME, ScheduleEndDate DATETIME, IdUserUpdate VARCHAR(50), IsDisabled BOOLEAN)
+BEGIN
+    UPDATE NTF_Schedule s
+    SET s.ToMailListXML = ToMailListXML, s.DataType = DataType, s.ScheduleFrequencyType = ScheduleFrequencyType,
+        s.ScheduleEvery = ScheduleEvery, s.ScheduleSpecificDay = ScheduleSpecificDay, s.ScheduleFrequencyOnceAt = ScheduleFrequencyOnceAt,
+        s.ScheduleFrequencyEvery = ScheduleFrequencyEvery, s.ScheduleFrequencyDailyType = ScheduleFrequencyDailyType,
+        s.ScheduleFrequencyStartingAt = ScheduleFrequencyStartingAt, s.ScheduleFrequencyEndingAt = ScheduleFrequencyEndingAt,
+        s.ScheduleStartDate = ScheduleStartDate, s.ScheduleEndDate = ScheduleEndDate, s.IdUserUpdate = IdUserUpdate, s.IsDisabled = IsDisabled
+    WHERE s.IdSchedule = IdSchedule;
+END //
+
+CREATE PROCEDURE spntf_Schedule_SelectByAlertDefinition(IdAlertDefinition INT)
+BEGIN
+    SELECT s.* FROM NTF_Schedule s WHERE s.IdAlertDefinition = IdAlertDefinition ORDER BY s.IdSchedule;
+END //
+
+CREATE PROCEDURE spntf_Schedule_SelectToMailList(IdSchedule INT)
+BEGIN
+    SELECT s.ToMailListXML FROM NTF_Schedule s WHERE s.IdSchedule = IdSchedule;
+END //
+
+CREATE PROCEDURE spntf_Schedule_UpdateLastExecute(IdSchedule INT, LastExecute DATETIME)
+BEGIN
+    UPDATE NTF_Schedule s SET s.LastExecute = LastExecute WHERE s.IdSchedule = IdSchedule;
+END //
+
+CREATE PROCEDURE spntf_Schedule_DeleteByAlertDefinition(IdAlertDefinition INT)
+BEGIN
+    DELETE s FROM NTF_Schedule s WHERE s.IdAlertDefinition = IdAlertDefinition;
+END //
+
+DELIMITER ;

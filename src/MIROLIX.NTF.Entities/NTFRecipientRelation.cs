@@ -1,0 +1,6 @@
+namespace MIROLIX.NTF.Entities
+{
+    public class NTFRecipientRelation
+    {
+    }
+}
