@@ -38,6 +38,35 @@ CREATE TABLE NTF_Schedule (
     FOREIGN KEY (IdAlertDefinition) REFERENCES NTF_AlertDefinition (IdAlertDefinition)
 );
 
+CREATE TABLE NTF_MailMessage (
+    IdMailMessage INT AUTO_INCREMENT PRIMARY KEY,
+    Subject VARCHAR(1000),
+    HtmlContent LONGTEXT,
+    PlainTextContent LONGTEXT,
+    IdCompany VARCHAR(50)
+);
+
+CREATE TABLE NTF_MailRecipients (
+    IdMailRecipient INT AUTO_INCREMENT PRIMARY KEY,
+    IdMailMessage INT NOT NULL,
+    ToUsers TEXT,
+    CcUsers TEXT,
+    BccUsers TEXT,
+    EmailedStatus INT NOT NULL DEFAULT 0,
+    EmailedComments TEXT,
+    EmailedError TEXT,
+    FOREIGN KEY (IdMailMessage) REFERENCES NTF_MailMessage (IdMailMessage)
+);
+
+CREATE TABLE NTF_RecipientReference (
+    IdRecipientReference INT AUTO_INCREMENT PRIMARY KEY,
+    IdMailRecipient INT NOT NULL,
+    IdRelation VARCHAR(50),
+    DateRelation DATETIME,
+    CommentsRelation TEXT,
+    FOREIGN KEY (IdMailRecipient) REFERENCES NTF_MailRecipients (IdMailRecipient)
+);
+
 DELIMITER //
 
 -- Alerts
@@ -136,6 +165,91 @@ END //
 CREATE PROCEDURE spntf_Schedule_DeleteByAlertDefinition(IdAlertDefinition INT)
 BEGIN
     DELETE s FROM NTF_Schedule s WHERE s.IdAlertDefinition = IdAlertDefinition;
+END //
+
+-- Mail messages
+
+CREATE PROCEDURE spntf_MailMessage_InsertOne(Subject VARCHAR(1000), HtmlContent LONGTEXT, PlainTextContent LONGTEXT,
+    IdCompany VARCHAR(50), OUT IdMailMessage INT)
+BEGIN
+    INSERT INTO NTF_MailMessage (Subject, HtmlContent, PlainTextContent, IdCompany) VALUES (Subject, HtmlContent, PlainTextContent, IdCompany);
+    SET IdMailMessage = LAST_INSERT_ID();
+END //
+
+-- MailMessage.UpdateOne passes only the message's id, and no data to write.
+CREATE PROCEDURE spntf_MailMessage_UpdateOne(IdMailMessage INT)
+BEGIN
+END //
+
+CREATE PROCEDURE spntf_MailMessage_SelectAll()
+BEGIN
+    SELECT m.* FROM NTF_MailMessage m ORDER BY m.IdMailMessage;
+END //
+
+CREATE PROCEDURE spntf_MailMessage_SelectOne(IdMailMessage INT)
+BEGIN
+    SELECT m.* FROM NTF_MailMessage m WHERE m.IdMailMessage = IdMailMessage;
+END //
+
+CREATE PROCEDURE spntf_MailMessage_DeleteOne(IdMailMessage INT)
+BEGIN
+    DELETE m FROM NTF_MailMessage m WHERE m.IdMailMessage = IdMailMessage;
+END //
+
+CREATE PROCEDURE spntf_MailMessage_UpdateStatusByMailMessage(IdMailMessage INT, Status INT, Comments TEXT, Error TEXT)
+BEGIN
+    UPDATE NTF_MailRecipients r SET r.EmailedStatus = Status, r.EmailedComments = Comments, r.EmailedError = Error
+    WHERE r.IdMailMessage = IdMailMessage;
+END //
+
+-- Mail recipients
+
+CREATE PROCEDURE spntf_MailRecipients_InsertOne(IdMailMessage INT, ToUsers TEXT, CcUsers TEXT, BccUsers TEXT, OUT IdMailRecipient INT)
+BEGIN
+    INSERT INTO NTF_MailRecipients (IdMailMessage, ToUsers, CcUsers, BccUsers) VALUES (IdMailMessage, ToUsers, CcUsers, BccUsers);
+    SET IdMailRecipient = LAST_INSERT_ID();
+END //
+
+CREATE PROCEDURE spntf_MailRecipients_UpdateOne(IdMailRecipients INT, IdMailMessage INT, ToUsers TEXT, CcUsers TEXT, BccUsers TEXT,
+    EmailedStatus INT, EmailedComments TEXT, EmailedError TEXT)
+BEGIN
+    UPDATE NTF_MailRecipients r
+    SET r.IdMailMessage = IdMailMessage, r.ToUsers = ToUsers, r.CcUsers = CcUsers, r.BccUsers = BccUsers,
+        r.EmailedStatus = EmailedStatus, r.EmailedComments = EmailedComments, r.EmailedError = EmailedError
+    WHERE r.IdMailRecipient = IdMailRecipients;
+END //
+
+CREATE PROCEDURE spntf_MailRecipients_SelectAll()
+BEGIN
+    SELECT r.* FROM NTF_MailRecipients r ORDER BY r.IdMailRecipient;
+END //
+
+CREATE PROCEDURE spntf_MailRecipients_SelectOne(IdMailRecipient INT)
+BEGIN
+    SELECT r.* FROM NTF_MailRecipients r WHERE r.IdMailRecipient = IdMailRecipient;
+END //
+
+CREATE PROCEDURE spntf_MailRecipients_DeleteOne(IdMailRecipient INT)
+BEGIN
+    DELETE r FROM NTF_MailRecipients r WHERE r.IdMailRecipient = IdMailRecipient;
+END //
+
+-- Recipient references
+
+CREATE PROCEDURE spntf_RecipientReference_InsertOne(IdMailRecipient INT, IdRelation VARCHAR(50), DateRelation DATETIME, CommentsRelation TEXT)
+BEGIN
+    INSERT INTO NTF_RecipientReference (IdMailRecipient, IdRelation, DateRelation, CommentsRelation)
+    VALUES (IdMailRecipient, IdRelation, DateRelation, CommentsRelation);
+END //
+
+CREATE PROCEDURE spntf_RecipientReference_SelectByReference(IdReference VARCHAR(50), DateReference DATETIME)
+BEGIN
+    SELECT rr.* FROM NTF_RecipientReference rr WHERE rr.IdRelation = IdReference AND rr.DateRelation = DateReference ORDER BY rr.IdRecipientReference;
+END //
+
+CREATE PROCEDURE spntf_RecipientReference_SelectOne(IdRecipientReference INT)
+BEGIN
+    SELECT rr.* FROM NTF_RecipientReference rr WHERE rr.IdRecipientReference = IdRecipientReference;
 END //
 
 DELIMITER ;

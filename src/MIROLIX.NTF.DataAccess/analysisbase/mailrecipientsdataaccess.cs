@@ -11,11 +11,11 @@ namespace MIROLIX.NTF.DataAccess
     {
         #region Consts
 
-        public const string spSelectAll = "spntf_MailMessage_SelectAll";
-        public const string spSelectOne = "spntf_MailMessage_SelectOne";
+        public const string spSelectAll = "spntf_MailRecipients_SelectAll";
+        public const string spSelectOne = "spntf_MailRecipients_SelectOne";
         public const string spInsertOne = "spntf_MailRecipients_InsertOne";
-        public const string spUpdateOne = "spntf_MailMessage_UpdateOne";
-        public const string spDeleteOne = "spntf_MailMessage_DeleteOne";
+        public const string spUpdateOne = "spntf_MailRecipients_UpdateOne";
+        public const string spDeleteOne = "spntf_MailRecipients_DeleteOne";
         public const string spUpdateStatusByMailMessage = "spntf_MailMessage_UpdateStatusByMailMessage";
 
         #endregion

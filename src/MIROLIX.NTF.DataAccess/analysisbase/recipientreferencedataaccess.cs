@@ -12,7 +12,7 @@ namespace MIROLIX.NTF.DataAccess
         #region Consts
 
         public const string spInsertOne = "spntf_RecipientReference_InsertOne";
-        public const string spSelectOne = "";
+        public const string spSelectOne = "spntf_RecipientReference_SelectOne";
         public const string spSelectByReference = "spntf_RecipientReference_SelectByReference";
 
         #endregion
