@@ -67,6 +67,34 @@ CREATE TABLE NTF_RecipientReference (
     FOREIGN KEY (IdMailRecipient) REFERENCES NTF_MailRecipients (IdMailRecipient)
 );
 
+CREATE TABLE NTF_BarMessage (
+    IdBarMessage INT AUTO_INCREMENT PRIMARY KEY,
+    Subject VARCHAR(1000),
+    HtmlContent LONGTEXT,
+    PlainTextContent LONGTEXT,
+    ClassIcon VARCHAR(100),
+    Description VARCHAR(1000),
+    IdMailMessage INT,
+    IdCompany VARCHAR(50),
+    CreatedDate DATETIME(6) NOT NULL DEFAULT CURRENT_TIMESTAMP(6),
+    FOREIGN KEY (IdMailMessage) REFERENCES NTF_MailMessage (IdMailMessage)
+);
+
+CREATE TABLE NTF_BarRecipients (
+    IdBarRecipient INT AUTO_INCREMENT PRIMARY KEY,
+    IdBarMessage INT,
+    IdUser VARCHAR(50),
+    ShowedStatus INT NOT NULL DEFAULT 0,
+    ShowedDate DATETIME,
+    ShowedComments TEXT,
+    ReadedStatus INT NOT NULL DEFAULT 0,
+    ReadedComments TEXT,
+    DiscardedStatus INT NOT NULL DEFAULT 0,
+    DiscardedDate DATETIME(6),
+    DiscardedComments TEXT,
+    FOREIGN KEY (IdBarMessage) REFERENCES NTF_BarMessage (IdBarMessage)
+);
+
 DELIMITER //
 
 -- Alerts
@@ -250,6 +278,123 @@ END //
 CREATE PROCEDURE spntf_RecipientReference_SelectOne(IdRecipientReference INT)
 BEGIN
     SELECT rr.* FROM NTF_RecipientReference rr WHERE rr.IdRecipientReference = IdRecipientReference;
+END //
+
+-- Bar messages
+
+CREATE PROCEDURE spntf_BarMessage_InsertOne(IdUser VARCHAR(50), Subject VARCHAR(1000), HtmlContent LONGTEXT, PlainTextContent LONGTEXT,
+    ClassIcon VARCHAR(100), Description VARCHAR(1000), IdMailMessage INT, IdCompany VARCHAR(50), OUT IdBarMessage INT)
+BEGIN
+    INSERT INTO NTF_BarMessage (Subject, HtmlContent, PlainTextContent, ClassIcon, Description, IdMailMessage, IdCompany)
+    VALUES (Subject, HtmlContent, PlainTextContent, ClassIcon, Description, IdMailMessage, IdCompany);
+    SET IdBarMessage = LAST_INSERT_ID();
+    INSERT INTO NTF_BarRecipients (IdBarMessage, IdUser) VALUES (IdBarMessage, IdUser);
+END //
+
+-- BarMessage.UpdateOne passes only the message's id, and no data to write.
+CREATE PROCEDURE spntf_BarMessage_UpdateOne(IdBarMessage INT)
+BEGIN
+END //
+
+CREATE PROCEDURE spntf_BarMessage_SelectAll()
+BEGIN
+    SELECT m.* FROM NTF_BarMessage m ORDER BY m.IdBarMessage;
+END //
+
+CREATE PROCEDURE spntf_BarMessage_SelectOne(IdBarMessage INT)
+BEGIN
+    SELECT m.* FROM NTF_BarMessage m WHERE m.IdBarMessage = IdBarMessage;
+END //
+
+CREATE PROCEDURE spntf_BarMessage_DeleteOne(IdBarMessage INT)
+BEGIN
+    DELETE r FROM NTF_BarRecipients r WHERE r.IdBarMessage = IdBarMessage;
+    DELETE m FROM NTF_BarMessage m WHERE m.IdBarMessage = IdBarMessage;
+END //
+
+-- Bar recipients: which user's bar shows a message, and whether it was showed, read or discarded
+
+CREATE PROCEDURE spntf_BarRecipients_InsertOne(OUT IdBarRecipient INT)
+BEGIN
+    INSERT INTO NTF_BarRecipients () VALUES ();
+    SET IdBarRecipient = LAST_INSERT_ID();
+END //
+
+CREATE PROCEDURE spntf_BarRecipients_UpdateOne(IdBarRecipient INT, IdBarMessage INT, IdUser VARCHAR(50), ShowedStatus INT, ShowedComments TEXT,
+    ReadedStatus INT, ReadedComments TEXT, DiscardedStatus INT, DiscardedComments TEXT)
+BEGIN
+    UPDATE NTF_BarRecipients r
+    SET r.IdBarMessage = IdBarMessage, r.IdUser = IdUser, r.ShowedStatus = ShowedStatus, r.ShowedComments = ShowedComments,
+        r.ReadedStatus = ReadedStatus, r.ReadedComments = ReadedComments, r.DiscardedStatus = DiscardedStatus, r.DiscardedComments = DiscardedComments
+    WHERE r.IdBarRecipient = IdBarRecipient;
+END //
+
+CREATE PROCEDURE spntf_BarRecipients_SelectAll()
+BEGIN
+    SELECT r.* FROM NTF_BarRecipients r ORDER BY r.IdBarRecipient;
+END //
+
+CREATE PROCEDURE spntf_BarRecipients_SelectOne(IdBarRecipient INT)
+BEGIN
+    SELECT r.* FROM NTF_BarRecipients r WHERE r.IdBarRecipient = IdBarRecipient;
+END //
+
+CREATE PROCEDURE spntf_BarRecipients_DeleteOne(IdBarRecipient INT)
+BEGIN
+    DELETE r FROM NTF_BarRecipients r WHERE r.IdBarRecipient = IdBarRecipient;
+END //
+
+CREATE PROCEDURE spntf_BarRecipients_SelectNotShowed(OUT CntNotShowed INT, IdUser VARCHAR(50), IdCompany VARCHAR(50))
+BEGIN
+    SELECT COUNT(*) INTO CntNotShowed
+    FROM NTF_BarRecipients r JOIN NTF_BarMessage m ON m.IdBarMessage = r.IdBarMessage
+    WHERE r.IdUser = IdUser AND m.IdCompany = IdCompany AND r.DiscardedStatus = 0 AND r.ShowedStatus = 0;
+END //
+
+CREATE PROCEDURE spntf_BarRecipients_SelectForBarNotification(IdCompany VARCHAR(50), IdUser VARCHAR(50))
+BEGIN
+    SELECT r.IdBarRecipient, r.IdBarMessage, r.ShowedStatus, r.ReadedStatus, m.Subject, m.HtmlContent, m.PlainTextContent,
+        m.ClassIcon, m.Description, m.IdMailMessage, m.CreatedDate
+    FROM NTF_BarRecipients r JOIN NTF_BarMessage m ON m.IdBarMessage = r.IdBarMessage
+    WHERE r.IdUser = IdUser AND m.IdCompany = IdCompany AND r.DiscardedStatus = 0
+    ORDER BY m.CreatedDate DESC, m.IdBarMessage DESC;
+END //
+
+CREATE PROCEDURE spntf_BarRecipients_SelectForHistory(IdCompany VARCHAR(50), IdUser VARCHAR(50))
+BEGIN
+    SELECT r.IdBarRecipient, r.IdBarMessage, r.ShowedStatus, r.ReadedStatus, r.DiscardedStatus, m.Subject, m.HtmlContent,
+        m.PlainTextContent, m.ClassIcon, m.Description, m.IdMailMessage, m.CreatedDate
+    FROM NTF_BarRecipients r JOIN NTF_BarMessage m ON m.IdBarMessage = r.IdBarMessage
+    WHERE r.IdUser = IdUser AND m.IdCompany = IdCompany
+    ORDER BY m.CreatedDate DESC, m.IdBarMessage DESC;
+END //
+
+CREATE PROCEDURE spntf_BarRecipients_UpdateShowed(IdBarRecipient INT, ShowedStatus INT, ShowedDate DATETIME, ShowedComments TEXT)
+BEGIN
+    UPDATE NTF_BarRecipients r SET r.ShowedStatus = ShowedStatus, r.ShowedDate = ShowedDate, r.ShowedComments = ShowedComments
+    WHERE r.IdBarRecipient = IdBarRecipient;
+END //
+
+CREATE PROCEDURE spntf_BarRecipients_UpdateReaded(IdBarRecipient INT, ReadedStatus INT, ReadedComments TEXT)
+BEGIN
+    UPDATE NTF_BarRecipients r SET r.ReadedStatus = ReadedStatus, r.ReadedComments = ReadedComments
+    WHERE r.IdBarRecipient = IdBarRecipient;
+END //
+
+CREATE PROCEDURE spntf_BarRecipients_UpdateDiscardedFromBar(IdBarRecipient INT, ReadedStatus INT, ReadedComments TEXT,
+    DiscardedStatus INT, DiscardedComments TEXT)
+BEGIN
+    UPDATE NTF_BarRecipients r
+    SET r.ReadedStatus = ReadedStatus, r.ReadedComments = ReadedComments, r.DiscardedStatus = DiscardedStatus,
+        r.DiscardedDate = NOW(6), r.DiscardedComments = DiscardedComments
+    WHERE r.IdBarRecipient = IdBarRecipient;
+END //
+
+CREATE PROCEDURE spntf_BarRecipients_UpdateDiscardedAll(LastDiscarded DATETIME(6), DiscardedStatus INT, DiscardedDate DATETIME(6), DiscardedComments TEXT)
+BEGIN
+    UPDATE NTF_BarRecipients r JOIN NTF_BarMessage m ON m.IdBarMessage = r.IdBarMessage
+    SET r.DiscardedStatus = DiscardedStatus, r.DiscardedDate = DiscardedDate, r.DiscardedComments = DiscardedComments
+    WHERE r.DiscardedStatus = 0 AND m.CreatedDate <= LastDiscarded;
 END //
 
 DELIMITER ;
