@@ -1,4 +1,3 @@
-using Microsoft.Practices.EnterpriseLibrary.Data;
 using MIROLIX.Flux.Result;
 
 namespace MIROLIX.Core
