@@ -114,7 +114,7 @@ namespace MIROLIX.NTF.DataAccess
 
                         var cmd = wdba.Database.GetStoredProcCommand(spInsertOne, subject, htmlContent, plainTextContent, idCompany, newId);
 
-                        int rowsAffected = wdba.Database.ExecuteNonQuery(cmd);
+                        wdba.Database.ExecuteNonQuery(cmd);
 
                         newId = wdba.Database.GetParameterValue(cmd, "IdMailMessage").ToString();
 
@@ -140,7 +140,7 @@ namespace MIROLIX.NTF.DataAccess
 
                         var cmd = wdba.Database.GetStoredProcCommand(spUpdateOne, DBNull.Value);
 
-                        int rowsAffected = wdba.Database.ExecuteNonQuery(cmd);
+                        wdba.Database.ExecuteNonQuery(cmd);
 
                         Result = new FluxResult(className);
                     }
@@ -163,7 +163,7 @@ namespace MIROLIX.NTF.DataAccess
 
                         var cmd = wdba.Database.GetStoredProcCommand(spDeleteOne, id);
 
-                        int rowsAffected = wdba.Database.ExecuteNonQuery(cmd);
+                        wdba.Database.ExecuteNonQuery(cmd);
 
                         Result = new FluxResult(className);
                     }

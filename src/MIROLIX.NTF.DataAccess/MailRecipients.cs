@@ -115,7 +115,7 @@ namespace MIROLIX.NTF.DataAccess
 
                         var cmd = wdba.Database.GetStoredProcCommand(spInsertOne, idMailMessage, toUsers, ccUsers, bccUsers, newId);
 
-                        int rowsAffected = wdba.Database.ExecuteNonQuery(cmd);
+                        wdba.Database.ExecuteNonQuery(cmd);
 
                         newId = wdba.Database.GetParameterValue(cmd, "IdMailRecipient").ToString();
 
@@ -141,7 +141,7 @@ namespace MIROLIX.NTF.DataAccess
 
                         var cmd = wdba.Database.GetStoredProcCommand(spUpdateOne, IdMailRecipients, IdMailMessage, toUsers, ccUsers, bccUsers, emailedStatus, emailedComments, emailedError);
 
-                        int rowsAffected = wdba.Database.ExecuteNonQuery(cmd);
+                        wdba.Database.ExecuteNonQuery(cmd);
 
                         Result = new FluxResult(className);
                     }
@@ -164,7 +164,7 @@ namespace MIROLIX.NTF.DataAccess
 
                         var cmd = wdba.Database.GetStoredProcCommand(spUpdateStatusByMailMessage, idMailMessage, status, comments, error);
 
-                        int rowsAffected = wdba.Database.ExecuteNonQuery(cmd);
+                        wdba.Database.ExecuteNonQuery(cmd);
 
                         Result = new FluxResult(className);
                     }
@@ -187,7 +187,7 @@ namespace MIROLIX.NTF.DataAccess
 
                         var cmd = wdba.Database.GetStoredProcCommand(spDeleteOne, id);
 
-                        int rowsAffected = wdba.Database.ExecuteNonQuery(cmd);
+                        wdba.Database.ExecuteNonQuery(cmd);
 
                         Result = new FluxResult(className);
                     }

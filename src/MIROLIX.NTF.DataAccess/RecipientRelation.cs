@@ -110,7 +110,7 @@ namespace MIROLIX.NTF.DataAccess
 
                         var cmd = wdba.Database.GetStoredProcCommand(spInsertOne, idMailRecipient, idRelation, dateRelation, commentsRelation);
 
-                        int rowsAffected = wdba.Database.ExecuteNonQuery(cmd);
+                        wdba.Database.ExecuteNonQuery(cmd);
 
                         Result = new FluxResult(className);
                     }

@@ -115,7 +115,7 @@ namespace MIROLIX.NTF.DataAccess
 
                         var cmd = wdba.Database.GetStoredProcCommand(spInsertOne, DBNull.Value, IdAlertDefinition != null ? (object)IdAlertDefinition : (object)DBNull.Value, ToMailListXML != null ? (object)ToMailListXML : (object)DBNull.Value, DataType != null ? (object)DataType : (object)DBNull.Value, ScheduleFrequencyType != null ? (object)ScheduleFrequencyType : (object)DBNull.Value, ScheduleEvery, ScheduleSpecificDay, ScheduleFrequencyOnceAt != null ? (object)ScheduleFrequencyOnceAt : (object)DBNull.Value, ScheduleFrequencyEvery, ScheduleFrequencyDailyType != null ? (object)ScheduleFrequencyDailyType : (object)DBNull.Value, ScheduleFrequencyStartingAt != null ? (object)ScheduleFrequencyStartingAt : (object)DBNull.Value, ScheduleFrequencyEndingAt != null ? (object)ScheduleFrequencyEndingAt : (object)DBNull.Value, ScheduleStartDate, ScheduleEndDate, IdUserInsert != null ? (object)IdUserInsert : (object)DBNull.Value, IsDisabled);
 
-                        int rowsAffected = wdba.Database.ExecuteNonQuery(cmd);
+                        wdba.Database.ExecuteNonQuery(cmd);
 
                         Result = new FluxResult(className);
                     }
@@ -138,7 +138,7 @@ namespace MIROLIX.NTF.DataAccess
 
                         var cmd = wdba.Database.GetStoredProcCommand(spUpdateOne, IdSchedule, ToMailListXML != null ? (object)ToMailListXML : (object)DBNull.Value, DataType != null ? (object)DataType : (object)DBNull.Value, ScheduleFrequencyType != null ? (object)ScheduleFrequencyType : (object)DBNull.Value, ScheduleEvery, ScheduleSpecificDay, ScheduleFrequencyOnceAt != null ? (object)ScheduleFrequencyOnceAt : (object)DBNull.Value, ScheduleFrequencyEvery, ScheduleFrequencyDailyType != null ? (object)ScheduleFrequencyDailyType : (object)DBNull.Value, ScheduleFrequencyStartingAt != null ? (object)ScheduleFrequencyStartingAt : (object)DBNull.Value, ScheduleFrequencyEndingAt != null ? (object)ScheduleFrequencyEndingAt : (object)DBNull.Value, ScheduleStartDate, ScheduleEndDate, IdUserUpdate != null ? (object)IdUserUpdate : (object)DBNull.Value, IsDisabled);
 
-                        int rowsAffected = wdba.Database.ExecuteNonQuery(cmd);
+                        wdba.Database.ExecuteNonQuery(cmd);
 
                         Result = new FluxResult(className);
                     }
@@ -161,7 +161,7 @@ namespace MIROLIX.NTF.DataAccess
 
                         var cmd = wdba.Database.GetStoredProcCommand(spUpdateLastExecute, idSchedule, lastExecute);
 
-                        int rowsAffected = wdba.Database.ExecuteNonQuery(cmd);
+                        wdba.Database.ExecuteNonQuery(cmd);
 
                         Result = new FluxResult(className);
                     }
@@ -184,7 +184,7 @@ namespace MIROLIX.NTF.DataAccess
 
                         var cmd = wdba.Database.GetStoredProcCommand(spDeleteByAlertDefinition, idAlertDefinition);
 
-                        int rowsAffected = wdba.Database.ExecuteNonQuery(cmd);
+                        wdba.Database.ExecuteNonQuery(cmd);
 
                         Result = new FluxResult(className);
                     }
