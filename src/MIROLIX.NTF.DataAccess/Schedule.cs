@@ -113,7 +113,7 @@ namespace MIROLIX.NTF.DataAccess
                     {
                         connection.Open();
 
-                        var cmd = wdba.Database.GetStoredProcCommand(spInsertOne, DBNull.Value, IdAlertDefinition != null ? (object)IdAlertDefinition : (object)DBNull.Value, ToMailListXML != null ? (object)ToMailListXML : (object)DBNull.Value, DataType != null ? (object)DataType : (object)DBNull.Value, ScheduleFrequencyType != null ? (object)ScheduleFrequencyType : (object)DBNull.Value, ScheduleEvery, ScheduleSpecificDay, ScheduleFrequencyOnceAt != null ? (object)ScheduleFrequencyOnceAt : (object)DBNull.Value, ScheduleFrequencyEvery, ScheduleFrequencyDailyType != null ? (object)ScheduleFrequencyDailyType : (object)DBNull.Value, ScheduleFrequencyStartingAt != null ? (object)ScheduleFrequencyStartingAt : (object)DBNull.Value, ScheduleFrequencyEndingAt != null ? (object)ScheduleFrequencyEndingAt : (object)DBNull.Value, ScheduleStartDate, ScheduleEndDate, IdUserInsert != null ? (object)IdUserInsert : (object)DBNull.Value, IsDisabled);
+                        var cmd = wdba.Database.GetStoredProcCommand(spInsertOne, DBNull.Value, IdAlertDefinition ?? (object)DBNull.Value, ToMailListXML ?? (object)DBNull.Value, DataType ?? (object)DBNull.Value, ScheduleFrequencyType ?? (object)DBNull.Value, ScheduleEvery, ScheduleSpecificDay, ScheduleFrequencyOnceAt ?? (object)DBNull.Value, ScheduleFrequencyEvery, ScheduleFrequencyDailyType ?? (object)DBNull.Value, ScheduleFrequencyStartingAt ?? (object)DBNull.Value, ScheduleFrequencyEndingAt ?? (object)DBNull.Value, ScheduleStartDate, ScheduleEndDate, IdUserInsert ?? (object)DBNull.Value, IsDisabled);
 
                         wdba.Database.ExecuteNonQuery(cmd);
 
@@ -136,7 +136,7 @@ namespace MIROLIX.NTF.DataAccess
                     {
                         connection.Open();
 
-                        var cmd = wdba.Database.GetStoredProcCommand(spUpdateOne, IdSchedule, ToMailListXML != null ? (object)ToMailListXML : (object)DBNull.Value, DataType != null ? (object)DataType : (object)DBNull.Value, ScheduleFrequencyType != null ? (object)ScheduleFrequencyType : (object)DBNull.Value, ScheduleEvery, ScheduleSpecificDay, ScheduleFrequencyOnceAt != null ? (object)ScheduleFrequencyOnceAt : (object)DBNull.Value, ScheduleFrequencyEvery, ScheduleFrequencyDailyType != null ? (object)ScheduleFrequencyDailyType : (object)DBNull.Value, ScheduleFrequencyStartingAt != null ? (object)ScheduleFrequencyStartingAt : (object)DBNull.Value, ScheduleFrequencyEndingAt != null ? (object)ScheduleFrequencyEndingAt : (object)DBNull.Value, ScheduleStartDate, ScheduleEndDate, IdUserUpdate != null ? (object)IdUserUpdate : (object)DBNull.Value, IsDisabled);
+                        var cmd = wdba.Database.GetStoredProcCommand(spUpdateOne, IdSchedule, ToMailListXML ?? (object)DBNull.Value, DataType ?? (object)DBNull.Value, ScheduleFrequencyType ?? (object)DBNull.Value, ScheduleEvery, ScheduleSpecificDay, ScheduleFrequencyOnceAt ?? (object)DBNull.Value, ScheduleFrequencyEvery, ScheduleFrequencyDailyType ?? (object)DBNull.Value, ScheduleFrequencyStartingAt ?? (object)DBNull.Value, ScheduleFrequencyEndingAt ?? (object)DBNull.Value, ScheduleStartDate, ScheduleEndDate, IdUserUpdate ?? (object)DBNull.Value, IsDisabled);
 
                         wdba.Database.ExecuteNonQuery(cmd);
 
