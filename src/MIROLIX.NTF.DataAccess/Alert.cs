@@ -165,9 +165,9 @@ namespace MIROLIX.NTF.DataAccess
                         DR.Close();
                         Result = new FluxResult(className);
                     }
-                    catch (Exception SelectParamExEx)
+                    catch (Exception SelectParamEx)
                     {
-                        Result = new FluxResult(className, SelectParamExEx);
+                        Result = new FluxResult(className, SelectParamEx);
                         return null;
                     }
                     finally
@@ -175,9 +175,9 @@ namespace MIROLIX.NTF.DataAccess
                     }
                 }
             }
-            catch (Exception SelectParamExUlt)
+            catch (Exception SelectParamUlt)
             {
-                Result = new FluxResult(className, SelectParamExUlt);
+                Result = new FluxResult(className, SelectParamUlt);
                 return null;
             }
 

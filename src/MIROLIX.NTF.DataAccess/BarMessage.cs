@@ -103,9 +103,9 @@ namespace MIROLIX.NTF.DataAccess
                         DR.Close();
                         Result = new FluxResult(className);
                     }
-                    catch (Exception SelectAllEx)
+                    catch (Exception SelectOneEx)
                     {
-                        Result = new FluxResult(className, SelectAllEx);
+                        Result = new FluxResult(className, SelectOneEx);
                         return null;
                     }
                     finally
@@ -113,9 +113,9 @@ namespace MIROLIX.NTF.DataAccess
                     }
                 }
             }
-            catch (Exception SelectAllUlt)
+            catch (Exception SelectOneUlt)
             {
-                Result = new FluxResult(className, SelectAllUlt);
+                Result = new FluxResult(className, SelectOneUlt);
                 return null;
             }
 

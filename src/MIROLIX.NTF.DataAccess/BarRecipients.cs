@@ -109,9 +109,9 @@ namespace MIROLIX.NTF.DataAccess
                         DR.Close();
                         Result = new FluxResult(className);
                     }
-                    catch (Exception SelectAllEx)
+                    catch (Exception SelectForHistoryEx)
                     {
-                        Result = new FluxResult(className, SelectAllEx);
+                        Result = new FluxResult(className, SelectForHistoryEx);
                         return null;
                     }
                     finally
@@ -119,9 +119,9 @@ namespace MIROLIX.NTF.DataAccess
                     }
                 }
             }
-            catch (Exception SelectAllUlt)
+            catch (Exception SelectForHistoryUlt)
             {
-                Result = new FluxResult(className, SelectAllUlt);
+                Result = new FluxResult(className, SelectForHistoryUlt);
                 return null;
             }
 
@@ -150,9 +150,9 @@ namespace MIROLIX.NTF.DataAccess
                             cntNotShowed = Convert.ToString(wdba.Database.GetParameterValue(DbComm, "CntNotShowed"));
                             Result = new FluxResult(className);
                         }
-                        catch (Exception UpdateExOne)
+                        catch (Exception SelectNotShowedExOne)
                         {
-                            Result = new FluxResult(className, UpdateExOne);
+                            Result = new FluxResult(className, SelectNotShowedExOne);
                             return cntNotShowed;
                         }
                         finally
@@ -169,9 +169,9 @@ namespace MIROLIX.NTF.DataAccess
                     }
                 }
             }
-            catch (Exception SelectAllUlt)
+            catch (Exception SelectNotShowedUlt)
             {
-                Result = new FluxResult(className, SelectAllUlt);
+                Result = new FluxResult(className, SelectNotShowedUlt);
             }
             return cntNotShowed;
         }
@@ -203,9 +203,9 @@ namespace MIROLIX.NTF.DataAccess
                         DR.Close();
                         Result = new FluxResult(className);
                     }
-                    catch (Exception SelectAllEx)
+                    catch (Exception SelectForBarNotificationEx)
                     {
-                        Result = new FluxResult(className, SelectAllEx);
+                        Result = new FluxResult(className, SelectForBarNotificationEx);
                         return null;
                     }
                     finally
@@ -213,9 +213,9 @@ namespace MIROLIX.NTF.DataAccess
                     }
                 }
             }
-            catch (Exception SelectAllUlt)
+            catch (Exception SelectForBarNotificationUlt)
             {
-                Result = new FluxResult(className, SelectAllUlt);
+                Result = new FluxResult(className, SelectForBarNotificationUlt);
                 return null;
             }
 
@@ -250,9 +250,9 @@ namespace MIROLIX.NTF.DataAccess
                         DR.Close();
                         Result = new FluxResult(className);
                     }
-                    catch (Exception SelectAllEx)
+                    catch (Exception SelectOneEx)
                     {
-                        Result = new FluxResult(className, SelectAllEx);
+                        Result = new FluxResult(className, SelectOneEx);
                         return null;
                     }
                     finally
@@ -260,9 +260,9 @@ namespace MIROLIX.NTF.DataAccess
                     }
                 }
             }
-            catch (Exception SelectAllUlt)
+            catch (Exception SelectOneUlt)
             {
-                Result = new FluxResult(className, SelectAllUlt);
+                Result = new FluxResult(className, SelectOneUlt);
                 return null;
             }
 
